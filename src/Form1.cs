@@ -5,8 +5,6 @@ using System.Net.Http;
 using System.Windows.Forms;
 using System.Speech.Synthesis;
 using System.Security.Cryptography;
-using CefSharp;
-using CefSharp.WinForms;
 using Newtonsoft.Json;
 using System.Media;
 
