@@ -99,27 +99,28 @@ namespace ZalleDor
                 for (int j = i + 1; j < QSOList.QSOlist.Count; j++)
                 {
                     string fldGridR = QSOList.QSOlist[j].fldGridR;
-                    // Grids are cut to four characters here whatever the contest, unlike the list
-                    // checks, which keep full locators for ARRL-10 GHz.
-                    if (fldGridR.Length > 3)
+                    // Grids are cut to four characters as in the list checks, which keep full
+                    // locators for ARRL-10 GHz.
+                    bool cut = Variables.userOther1 != "ARRL-10 GHz";
+                    if (cut && fldGridR.Length > 3)
                     {
                         fldGridR = fldGridR.Substring(0, 4);
                     }
 
                     string iGridR = QSOList.QSOlist[i].fldGridR;
-                    if (iGridR.Length > 3)
+                    if (cut && iGridR.Length > 3)
                     {
                         iGridR = iGridR.Substring(0, 4);
                     }
 
                     string fldGridS = QSOList.QSOlist[j].fldGridS;
-                    if (fldGridS.Length > 3)
+                    if (cut && fldGridS.Length > 3)
                     {
                         fldGridS = fldGridS.Substring(0, 4);
                     }
 
                     string iGridS = QSOList.QSOlist[i].fldGridS;
-                    if (iGridS.Length > 3)
+                    if (cut && iGridS.Length > 3)
                     {
                         iGridS = iGridS.Substring(0, 4);
                     }
@@ -281,7 +282,7 @@ namespace ZalleDor
             {
                 foreach (VariablesQSORecord q in QSOList.QSOlist)
                 {
-                    if ((q.fldCall == CallToCheck) && (OtherCriteriaForDupesFromList(q, CallToCheck, GridR, GridS)))
+                    if ((q.fldCall == CallToCheck) && (OtherCriteriaForDupesFromList(q, CallToCheck, GridR, GridS, band)))
                     {
                         matches++;
                     }
@@ -336,7 +337,7 @@ namespace ZalleDor
             return report;
         }
 
-        private static bool OtherCriteriaForDupesFromList(VariablesQSORecord qso, string CallToCheck, string GridR, string GridS)
+        private static bool OtherCriteriaForDupesFromList(VariablesQSORecord qso, string CallToCheck, string GridR, string GridS, string band = null)
         {
             bool dupe = false;
 
@@ -380,16 +381,15 @@ namespace ZalleDor
             // the other station was in.
             if (GridR.Length == 0)
             {
-                // The band is compared against the current band, not against a band passed in, so
-                // callers must set Variables.currentBand before checking.
-                if ((qso.fldBand == Variables.currentBand) && (qso.fldBand == Variables.currentBand) && (fldGridS == GridS))
+                // The band is the one given, else the current band.
+                if ((qso.fldBand == (band ?? Variables.currentBand)) && (fldGridS == GridS))
                 {
                     dupe = true;
                 }
             }
             else
             {
-                if ((qso.fldBand == Variables.currentBand) && (qso.fldBand == Variables.currentBand) && (fldGridR == GridR) && (fldGridS == GridS))
+                if ((qso.fldBand == (band ?? Variables.currentBand)) && (fldGridR == GridR) && (fldGridS == GridS))
                 {
                     dupe = true;
                 }

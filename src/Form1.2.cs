@@ -582,8 +582,9 @@ namespace ZalleDor
                     lblGrid.Font = new System.Drawing.Font("Arial", 13F, System.Drawing.FontStyle.Bold, this.Font.Unit);
                     // Grid columns step 2 degrees of longitude and rows 1 degree of latitude,
                     // which matches one four-character grid square. Column 7 and row 8 are the map
-                    // centre, so c=0 lands 14 degrees east of the centre and c=14 lands 14 degrees
-                    // west. Likewise r=0 lands 8 degrees north and r=16 lands 8 degrees south.
+                    // centre, so c=0 lands 14 degrees west of the centre (the left of the map) and
+                    // c=14 lands 14 degrees east. Likewise r=0 lands 8 degrees north and r=16
+                    // lands 8 degrees south.
                     lblGrid.Text = GridFunctions.DetermineGridsquareFromLongAndLat(MapCenterLongitude + (c - 7) * -2, MapCenterLatitude + (r - 8) * -1);
                     lblGrid.Left = labelSectionTop.Left + (c * 79) + 10;
                     lblGrid.Top = labelSectionTop.Top + (r * 30) + 10;
@@ -592,6 +593,10 @@ namespace ZalleDor
                     lblGrid.ForeColor = System.Drawing.Color.DarkRed;
                     lblGrid.BackColor = this.BackColor;
                     lblGrid.Visible = true;
+                    lblGrid.Click += (sender, e) => TuneToLastSpotAfterLblSectionClick(((Label)sender).Text);
+                    lblGrid.MouseHover += (sender, e) => DisplaySpotOnMouseHover(((Label)sender).Text);
+                    MainWorker.lblSecCtl[MainWorker.SectionCounter] = lblGrid;
+                    MainWorker.lblSecAbbr[MainWorker.SectionCounter++] = lblGrid.Text;
                     this.Controls.Add(lblGrid);
                 }
             }

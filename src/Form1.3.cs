@@ -21,10 +21,10 @@ namespace ZalleDor
             {
                 for (int i = 0; i < QSOList.QSOlist.Count; i++)
                 {
-                    // Each contact is rescored only from its band and the received and sent grids.
-                    // Any other field that fed the old points is ignored. An empty log skips the
-                    // loop, but the save and reload below still run.
-                    QSOList.QSOlist[i].fldPoints = OtherMultiplierLists.ScoreContact(QSOList.QSOlist[i].fldBand, QSOList.QSOlist[i].fldGridR, QSOList.QSOlist[i].fldGridS);
+                    // Each contact is rescored from its band, the received and sent grids and its
+                    // own mode. An empty log skips the loop, but the save and reload below still
+                    // run.
+                    QSOList.QSOlist[i].fldPoints = OtherMultiplierLists.ScoreContact(QSOList.QSOlist[i].fldBand, QSOList.QSOlist[i].fldGridR, QSOList.QSOlist[i].fldGridS, QSOList.QSOlist[i].fldMode);
                 }
 
                 // The order matters. The rescored list is saved first, then the log file is

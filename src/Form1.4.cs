@@ -151,7 +151,10 @@ namespace ZalleDor
                 else if (key == (char)27)
                     EscReset();
                 else
-                    SelectNextControl((Control)sender, true, true, false, true);
+                {
+                    TextBox[] order = { txtEntryCall, txtEntryRSTR, txtEntryRSTS, txtEntryGrid, txtEntryBand, txtEntryMode, txtEntryFrequency, txtEntryComments, txtEntryDate, txtEntryTimeOn };
+                    (order.Skip(Array.IndexOf(order, sender) + 1).FirstOrDefault(b => b.Visible) ?? txtEntryCall).Focus();
+                }
             }
             else
                 e.KeyChar = char.ToUpper(e.KeyChar);

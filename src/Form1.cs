@@ -35,9 +35,10 @@ namespace ZalleDor
                     lblDialogue.Text = lvDXSpot.SelectedItems[0].SubItems[1].Text + ": " + lvDXSpot.SelectedItems[0].SubItems[3].Text + " on " + lvDXSpot.SelectedItems[0].SubItems[2].Text + "!";
                     double freqToTuneTo = 0;
                     // If the frequency does not parse, freqToTuneTo stays 0. The rig is then not
-                    // tuned and the frequency box is not filled, but the mode and band are still
-                    // worked out from 0.
-                    double.TryParse(lvDXSpot.SelectedItems[0].SubItems[2].Text, out freqToTuneTo);
+                    // tuned, the frequency box is not filled, and the band and mode stay as they
+                    // are.
+                    if (!double.TryParse(lvDXSpot.SelectedItems[0].SubItems[2].Text, out freqToTuneTo) || freqToTuneTo <= 0)
+                        return;
                     if (RigInterface.PollingRig && freqToTuneTo > 0.0)
                         RigInterface.ChangeFrequency(freqToTuneTo, true, false);
 
@@ -232,46 +233,43 @@ namespace ZalleDor
                     switch (multBand)
                     {
                         case "6":
-                            // Contains is given the whole upper-cased comment, not the
-                            // abbreviation that matched, so a hit on Contains depends on what the
-                            // multiplier lists hold.
-                            if (!OtherMultiplierLists.OtherMultipliers6.Contains(lastSpot))
+                            if (!OtherMultiplierLists.OtherMultipliers6.Contains(MainWorker.lblSecAbbr[i]))
                                 neededFound = true;
                             break;
                         case "2":
-                            if (!OtherMultiplierLists.OtherMultipliers2.Contains(lastSpot))
+                            if (!OtherMultiplierLists.OtherMultipliers2.Contains(MainWorker.lblSecAbbr[i]))
                                 neededFound = true;
                             break;
                         case "1.25":
-                            if (!OtherMultiplierLists.OtherMultipliers125.Contains(lastSpot))
+                            if (!OtherMultiplierLists.OtherMultipliers125.Contains(MainWorker.lblSecAbbr[i]))
                                 neededFound = true;
                             break;
                         case "70":
-                            if (!OtherMultiplierLists.OtherMultipliers70.Contains(lastSpot))
+                            if (!OtherMultiplierLists.OtherMultipliers70.Contains(MainWorker.lblSecAbbr[i]))
                                 neededFound = true;
                             break;
                         case "33":
-                            if (!OtherMultiplierLists.OtherMultipliers33.Contains(lastSpot))
+                            if (!OtherMultiplierLists.OtherMultipliers33.Contains(MainWorker.lblSecAbbr[i]))
                                 neededFound = true;
                             break;
                         case "23":
-                            if (!OtherMultiplierLists.OtherMultipliers23.Contains(lastSpot))
+                            if (!OtherMultiplierLists.OtherMultipliers23.Contains(MainWorker.lblSecAbbr[i]))
                                 neededFound = true;
                             break;
                         case "13":
-                            if (!OtherMultiplierLists.OtherMultipliers13.Contains(lastSpot))
+                            if (!OtherMultiplierLists.OtherMultipliers13.Contains(MainWorker.lblSecAbbr[i]))
                                 neededFound = true;
                             break;
                         case "9":
-                            if (!OtherMultiplierLists.OtherMultipliers9.Contains(lastSpot))
+                            if (!OtherMultiplierLists.OtherMultipliers9.Contains(MainWorker.lblSecAbbr[i]))
                                 neededFound = true;
                             break;
                         case "6cm":
-                            if (!OtherMultiplierLists.OtherMultipliers6cm.Contains(lastSpot))
+                            if (!OtherMultiplierLists.OtherMultipliers6cm.Contains(MainWorker.lblSecAbbr[i]))
                                 neededFound = true;
                             break;
                         case "3":
-                            if (!OtherMultiplierLists.OtherMultipliers3.Contains(lastSpot))
+                            if (!OtherMultiplierLists.OtherMultipliers3.Contains(MainWorker.lblSecAbbr[i]))
                                 neededFound = true;
                             break;
                     }

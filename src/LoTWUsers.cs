@@ -19,9 +19,9 @@ namespace ZalleDor
         {
 
             string foldername = MainWorker.userPathSettings;
-            // Derives the companion program's folder by replacing every "VHF" in the settings path
-            // with "ACLog", so any other "VHF" in the path is replaced too.
-            foldername = foldername.Replace("VHF", "ACLog");
+            // Derives the companion program's folder by replacing the last folder's name, "VHF",
+            // with "ACLog".
+            foldername = foldername.Substring(0, foldername.LastIndexOf("VHF")) + "ACLog";
 
             // Without the companion folder the existing list is left untouched.
             if (ApplicationPath.DirectoryExists(foldername) == false)

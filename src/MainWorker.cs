@@ -213,7 +213,10 @@ namespace ZalleDor
                 if (main != null)
                     DupeCheckVHF.ListPrevousContacts(call, main);
             }
-            FormFunctions.SetTextToControl(form, lblSmallDialogue, WatchList.SearchWatchList(call), 0, true);
+            string note = WatchList.SearchWatchListBool(call) ? WatchList.SearchWatchList(call) : "";
+            if (LoTWUsers.CheckIfInList(call))
+                note += " (LoTW user)";
+            FormFunctions.SetTextToControl(form, lblSmallDialogue, note, 0, true);
         }
 
         public static void OnStartAfterLoad(Form form, Label lblDialogue, Label lblPossibleDuplicates, Label lblOperatingTime, Label lblBand, Label lblMode, Label lblRecentContacts, Label lblScore)

@@ -507,7 +507,7 @@ namespace ZalleDor
         /// Points for one contact under the contest named in userOther1. A contest or band that is
         /// not listed scores 0. The grids are only used by the two distance-based contests.
         /// </summary>
-        public static int ScoreContact(string band, string GridR = "", string GridS = "")
+        public static int ScoreContact(string band, string GridR = "", string GridS = "", string mode = null)
         {
             int qsopoints = 0;
             switch (Variables.userOther1)
@@ -541,7 +541,8 @@ namespace ZalleDor
                     break;                    
                 case "Solar Eclipse QSO Party":
                     // In this contest a phone contact scores 1 point, and any other mode scores 2.
-                    if (RigInterface.PH_CWorDig(Variables.currentMode) == "PH") { qsopoints = 1; } else { qsopoints = 2; }
+                    // The mode is the contact's own when given, else the current mode.
+                    if (RigInterface.PH_CWorDig(mode ?? Variables.currentMode) == "PH") { qsopoints = 1; } else { qsopoints = 2; }
                     break;
             }
             return qsopoints;
