@@ -21,7 +21,7 @@ namespace ZalleDor
             string foldername = MainWorker.userPathSettings;
             // Derives the companion program's folder by replacing the last folder's name, "VHF",
             // with "ACLog".
-            foldername = foldername.Substring(0, foldername.LastIndexOf("VHF")) + "ACLog";
+            foldername = System.Text.RegularExpressions.Regex.Replace(foldername, @"VHF(?=[\\/]?$)", "ACLog");
 
             // Without the companion folder the existing list is left untouched.
             if (ApplicationPath.DirectoryExists(foldername) == false)

@@ -46,6 +46,17 @@ namespace ZalleDor.Tests
             AccessDatabaseManager.CloseMDBConnection();
         }
 
+        /// <summary>
+        /// The main window, shown, with its start-up timer (the splash and Setup) left out.
+        /// </summary>
+        protected static Form1 NewForm()
+        {
+            Form1 form = new Form1();
+            Get<Timer>(form, "tmrOnStartAfterLoad").Enabled = false;
+            form.Show();
+            return form;
+        }
+
         protected static T Get<T>(object target, string name)
         {
             return (T)target.GetType().GetField(name, Any).GetValue(target);
@@ -59,14 +70,18 @@ namespace ZalleDor.Tests
         /// <summary>
         /// Runs action, answering every modal window that it opens with answer.
         /// </summary>
-        protected static void Answering(DialogResult answer, Action action)
+        protected static void Answering(DialogResult answer, Action action, Action<Form> fill = null)
         {
             using (Timer t = new Timer { Interval = 200 })
             {
                 t.Tick += (s, e) =>
                 {
                     foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+                    {
+                        if (fill != null)
+                            fill(f);
                         f.DialogResult = answer;
+                    }
                 };
                 t.Start();
                 action();
