@@ -204,30 +204,47 @@ namespace ZalleDor
     {
         // 0 while the keyer is idle, not 0 while it is busy.
         public static int WKStatus { get; private set; }
-        static SerialPort port;
+        static SerialPort serial;
+        static Stream output;
 
         public static void Open(string portName, int speed)
         {
-            if (port != null && port.IsOpen)
+            if (output != null)
                 return;
-            port = new SerialPort(portName, 1200, Parity.None, 8, StopBits.Two);
-            port.Open();
-            port.Write(new byte[] { 0x00, 0x02 }, 0, 2);
-            port.Write(new byte[] { 0x02, (byte)speed }, 0, 2);
-            SerialPort reading = port;
-            new Thread(() => Read(reading)) { IsBackground = true }.Start();
+            Stream input;
+            try
+            {
+                serial = new SerialPort(portName, 1200, Parity.None, 8, StopBits.Two);
+                serial.Open();
+                input = output = serial.BaseStream;
+            }
+            catch (IOException) when (File.Exists(portName))
+            {
+                // A pseudo-terminal (socat's) refuses the modem-line settings that SerialPort
+                // makes, so it is opened as a plain file.
+                serial = null;
+                input = new FileStream(portName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+                output = new FileStream(portName, FileMode.Open, FileAccess.Write, FileShare.ReadWrite);
+            }
+            Write(0x00, 0x02);
+            Write(0x02, (byte)speed);
+            new Thread(() => Read(input)) { IsBackground = true }.Start();
         }
 
-        static void Read(SerialPort reading)
+        static void Write(params byte[] bytes)
+        {
+            output.Write(bytes, 0, bytes.Length);
+            output.Flush();
+        }
+
+        static void Read(Stream input)
         {
             try
             {
-                while (reading.IsOpen)
-                {
-                    int b = reading.ReadByte();
+                int b;
+                while ((b = input.ReadByte()) > -1)
                     if ((b & 0xC0) == 0xC0)
                         WKStatus = b & 0x04;
-                }
             }
             catch { }
         }
@@ -235,25 +252,26 @@ namespace ZalleDor
         public static void SendText(string text)
         {
             WKStatus = 0x04;
-            byte[] bytes = System.Text.Encoding.ASCII.GetBytes(text.ToUpper());
-            port.Write(bytes, 0, bytes.Length);
+            Write(System.Text.Encoding.ASCII.GetBytes(text.ToUpper()));
         }
 
         public static void ClearBuffer()
         {
-            if (port != null && port.IsOpen)
-                port.Write(new byte[] { 0x0A }, 0, 1);
+            if (output != null)
+                Write(0x0A);
             WKStatus = 0;
         }
 
         public static void Close()
         {
-            if (port != null && port.IsOpen)
+            if (output != null)
             {
-                port.Write(new byte[] { 0x00, 0x03 }, 0, 2);
-                port.Close();
+                Write(0x00, 0x03);
+                output.Close();
+                if (serial != null)
+                    serial.Close();
             }
-            port = null;
+            output = null;
         }
     }
 

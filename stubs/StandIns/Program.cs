@@ -38,22 +38,24 @@ static class StandIns
     // then idle after the time the text takes at that speed; clear buffer stops it.
     static void Winkeyer(string device)
     {
-        using (FileStream port = new FileStream(device, FileMode.Open, FileAccess.ReadWrite))
+        // Separate streams for reading and writing: a FileStream drops its read-ahead on a write.
+        using (FileStream input = new FileStream(device, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+        using (FileStream port = new FileStream(device, FileMode.Open, FileAccess.Write, FileShare.ReadWrite))
         {
             int wpm = 20;
             var pending = new StringBuilder();
             Timer idle = new Timer(s => { lock (port) { port.WriteByte(0xC0); port.Flush(); } Console.WriteLine("keyed: " + pending); pending.Clear(); });
             int b;
-            while ((b = port.ReadByte()) > -1)
+            while ((b = input.ReadByte()) > -1)
             {
                 if (b == 0x00)
                 {
-                    int sub = port.ReadByte();
+                    int sub = input.ReadByte();
                     if (sub == 0x02) lock (port) { port.WriteByte(23); port.Flush(); }
                     if (sub == 0x03) Console.WriteLine("host close");
                 }
                 else if (b == 0x02)
-                    wpm = Math.Max(5, port.ReadByte());
+                    wpm = Math.Max(5, input.ReadByte());
                 else if (b == 0x0A)
                 {
                     idle.Change(0, Timeout.Infinite);
