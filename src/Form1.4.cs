@@ -324,6 +324,21 @@ namespace ZalleDor
             fileTimer.Enabled = true;
         }
 
+        private void listView1_Click(object sender, EventArgs e)
+        {
+            if (listView1.SelectedItems.Count == 0)
+                return;
+            VariablesQSORecord q = QSOList.QSOlist.FirstOrDefault(r => r.fldPrimaryKey.ToString() == listView1.SelectedItems[0].Text);
+            if (q == null)
+                return;
+            fileTimer.Enabled = false;
+            using (frmEditContact f = new frmEditContact(q))
+                if (f.ShowDialog(this) == DialogResult.OK)
+                    ReloadLog();
+            fileTimer.Enabled = true;
+            txtEntryCall.Focus();
+        }
+
         void ReloadLog()
         {
             MainWorker.OpenLogFile(MainWorker.userPathFile);

@@ -1077,6 +1077,7 @@ namespace ZalleDor
             this.listView1.View = View.Details;
             this.listView1.FullRowSelect = true;
             this.listView1.AllowColumnReorder = true;
+            this.listView1.Click += this.listView1_Click;
             this.listView1.ColumnReordered += this.listView1_ColumnReordered;
             this.btnSpotLast.Location = new Point(1215, 632);
             this.btnSpotLast.Name = "btnSpotLast";

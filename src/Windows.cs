@@ -448,3 +448,66 @@ namespace ZalleDor
         }
     }
 }
+
+namespace ZalleDor
+{
+    /// <summary>
+    /// Edits or deletes one contact of the log (a click on it in the main list).
+    /// </summary>
+    public class frmEditContact : SettingsForm
+    {
+        readonly VariablesQSORecord record;
+        readonly TextBox call, band, mode, gridR, gridS, date, time, comments;
+
+        public frmEditContact(VariablesQSORecord record) : base("Edit Contact, Rec# " + record.fldPrimaryKey)
+        {
+            this.record = record;
+            call = AddText("Call", record.fldCall);
+            band = AddText("Band", record.fldBand);
+            mode = AddText("Mode", record.fldMode);
+            gridR = AddText("Grid received", record.fldGridR);
+            gridS = AddText("Grid sent", record.fldGridS);
+            date = AddText("Date", record.fldDateStr);
+            time = AddText("Time", record.fldTimeOnStr);
+            comments = AddText("Comments", record.fldComments);
+            Button delete = AddRow(null, new Button { Text = "Delete", Width = 80 });
+            delete.Click += (s, e) =>
+            {
+                if (MessageBox.Show("Delete " + record.fldCall + " from the log?", "Delete Contact", MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes)
+                    return;
+                QSOList.QSOlist.Remove(record);
+                Rewrite(true);
+                DialogResult = DialogResult.OK;
+            };
+            AddOkCancel();
+        }
+
+        protected override bool Save()
+        {
+            string c = call.Text.Trim().ToUpper(), b = band.Text.Trim();
+            // A count of 1 may be this contact itself.
+            int same = record.fldCall == c && record.fldBand == b && DupeCheckVHF.DupeCheckForEdit(record.fldCall, record.fldBand, gridR.Text.Trim(), gridS.Text.Trim()) > 0 ? 1 : 0;
+            if (DupeCheckVHF.DupeCheckForEdit(c, b, gridR.Text.Trim(), gridS.Text.Trim()) > same
+                && MessageBox.Show("The edited contact is a duplicate. Save it anyway?", "Duplicate", MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes)
+                return false;
+            record.fldCall = c;
+            record.fldBand = b;
+            record.fldMode = mode.Text.Trim().ToUpper();
+            record.fldModeContest = RigInterface.PH_CWorDig(record.fldMode);
+            record.fldGridR = gridR.Text.Trim();
+            record.fldGridS = gridS.Text.Trim();
+            record.fldDateStr = date.Text.Trim();
+            record.fldTimeOnStr = time.Text.Trim();
+            record.fldComments = comments.Text;
+            record.fldPoints = OtherMultiplierLists.ScoreContact(record.fldBand, record.fldGridR, record.fldGridS, record.fldMode);
+            Rewrite(false);
+            return true;
+        }
+
+        static void Rewrite(bool deleted)
+        {
+            MainWorker.SaveCompleteQSOList();
+            MainWorker.WriteEditDeleteFile(MainWorker.userPathFile, deleted);
+        }
+    }
+}

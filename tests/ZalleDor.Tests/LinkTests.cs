@@ -119,6 +119,23 @@ namespace ZalleDor.Tests
         }
 
         [Fact]
+        public void AnEditWarnsOfADuplicateOnItsNewBandAndRewritesTheLog()
+        {
+            NewForm();
+            Log(Qso("W1AW", "6", "FN42"));
+            Log(Qso("W1AW", "2", "FN42"));
+            frmEditContact edit = new frmEditContact(QSOList.QSOlist[1]);
+            Get<TextBox>(edit, "band").Text = "6";
+            bool saved = true;
+            Answering(DialogResult.No, () => saved = (bool)Call(edit, "Save"));
+            Assert.False(saved);
+            Get<TextBox>(edit, "gridR").Text = "FN43";
+            Assert.True((bool)Call(edit, "Save"));
+            MainWorker.OpenLogFile(MainWorker.userPathFile);
+            Assert.Equal("6 FN43", QSOList.QSOlist[1].fldBand + " " + QSOList.QSOlist[1].fldGridR);
+        }
+
+        [Fact]
         public void TheWatchListDescriptionShowsForAListedCall()
         {
             MainWorker.userPathSettings = Dir + "/VHFfan/VHF";
