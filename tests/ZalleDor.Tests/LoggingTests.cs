@@ -10,10 +10,7 @@ namespace ZalleDor.Tests
         [Fact]
         public void EnterLogsTheContactIntoTheListTheFileAndTheMap()
         {
-            Form1 form = NewForm();
-            Type(form, "txtEntryCall", "W1AW");
-            Type(form, "txtEntryGrid", "FN42");
-            Key(form, "txtEntryGrid", (char)13);
+            Form1 form = LogOne();
 
             Assert.Equal("W1AW", Get<ListView>(form, "listView1").Items[0].SubItems[1].Text);
             MainWorker.OpenLogFile(MainWorker.userPathFile);
@@ -28,15 +25,6 @@ namespace ZalleDor.Tests
 {
     public class EntryTests : TestSupport
     {
-        Form1 LogOne(string call = "W1AW", string grid = "FN42")
-        {
-            Form1 form = NewForm();
-            Type(form, "txtEntryCall", call);
-            Type(form, "txtEntryGrid", grid);
-            Key(form, "txtEntryGrid", (char)13);
-            return form;
-        }
-
         [Fact]
         public void ADuplicateIsRefusedUnlessDuplicatesAreAllowed()
         {

@@ -57,6 +57,18 @@ namespace ZalleDor.Tests
             return form;
         }
 
+        /// <summary>
+        /// The main window after W1AW in FN42 is typed and Enter pressed.
+        /// </summary>
+        protected static Form1 LogOne()
+        {
+            Form1 form = NewForm();
+            Type(form, "txtEntryCall", "W1AW");
+            Type(form, "txtEntryGrid", "FN42");
+            Key(form, "txtEntryGrid", (char)13);
+            return form;
+        }
+
         protected static T Get<T>(object target, string name)
         {
             return (T)target.GetType().GetField(name, Any).GetValue(target);
