@@ -60,6 +60,15 @@ namespace ZalleDor.Tests
             ListView list = Get<ListView>(form, "listView1");
             Answering(DialogResult.OK, () => Call(form, "btnFind_Click", null, EventArgs.Empty), f => f.Controls.OfType<TextBox>().First().Text = "1A");
             Assert.Equal("W1AW", list.Items.Cast<ListViewItem>().Single().SubItems[1].Text);
+
+            Type(form, "txtEntryCall", "K2XYZ");
+            Key(form, "txtEntryCall", (char)13);
+            Variables.ListPreviousMatchesOnCallTab = true;
+            Type(form, "txtEntryCall", "W1AW");
+            Call(form, "txtEntryCall_Leave", null, EventArgs.Empty);
+            Variables.ListPreviousMatchesOnCallTab = false;
+            Assert.Equal("W1AW", list.Items.Cast<ListViewItem>().Single().SubItems[1].Text);
+            Assert.StartsWith("Duplicate if not Rover!", Get<Label>(form, "lblDialogue").Text);
         }
 
         [Fact]
@@ -203,15 +212,22 @@ namespace ZalleDor.Tests
         }
 
         [Fact]
-        public void ColumnWidthsAreKeptAndTheResetDeletesThem()
+        public void ColumnWidthsAndOrderAreKeptAndTheResetsDeleteThem()
         {
             Form1 form = NewForm();
-            Get<ListView>(form, "listView1").Columns[1].Width = 123;
+            ListView list = Get<ListView>(form, "listView1");
+            list.Columns[1].Width = 123;
+            list.Columns[1].DisplayIndex = 0;
+            Call(form, "listView1_ColumnReordered", null, new ColumnReorderedEventArgs(1, 0, list.Columns[1]));
+            Application.DoEvents();
             form.Close();
             Form1 again = NewForm();
             Assert.Equal(123, Get<ListView>(again, "listView1").Columns[1].Width);
+            Assert.Equal(0, Get<ListView>(again, "listView1").Columns[1].DisplayIndex);
             Answering(DialogResult.Yes, () => Call(again, "widthsToolStripMenuItem_Click", null, EventArgs.Empty));
+            Answering(DialogResult.Yes, () => Call(again, "orderToolStripMenuItem_Click", null, EventArgs.Empty));
             Assert.False(System.IO.File.Exists(Dir + "/MainListColumnWidth.xml"));
+            Assert.False(System.IO.File.Exists(Dir + "/MainListColumnOrder.xml"));
         }
 
         [Fact]
