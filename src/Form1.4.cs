@@ -371,7 +371,7 @@ namespace ZalleDor
 
         private void UpdateTimeLabels()
         {
-            lblOperatingTime.Text = "Op Time: " + MainWorker.OperatingTimeText() + "    Rate: " + MainWorker.QSORate(qSOsHrRateThisPCOnlyToolStripMenuItem.Checked) + " QSOs in the last 60 minutes";
+            lblOperatingTime.Text = MainWorker.TimeText(qSOsHrRateThisPCOnlyToolStripMenuItem.Checked);
         }
 
         private void UpdateTotalOperatingTime()

@@ -228,7 +228,7 @@ namespace ZalleDor
             lblMode.Text = Variables.currentMode;
             lblScore.Text = ScoreText();
             OperatingTime = CalculateOperatingTime();
-            lblOperatingTime.Text = "Op Time: " + OperatingTimeText();
+            lblOperatingTime.Text = TimeText(false);
         }
 
         #region Score and time
@@ -274,9 +274,12 @@ namespace ZalleDor
             return total;
         }
 
-        public static string OperatingTimeText()
+        /// <summary>
+        /// The operating time and the rate, of this PC only when thisPCOnly.
+        /// </summary>
+        public static string TimeText(bool thisPCOnly)
         {
-            return ((int)OperatingTime.TotalHours) + ":" + OperatingTime.Minutes.ToString("00");
+            return "Op Time: " + (int)OperatingTime.TotalHours + ":" + OperatingTime.Minutes.ToString("00") + "    Rate: " + QSORate(thisPCOnly) + " QSOs in the last 60 minutes";
         }
 
         public static void UpdateOpTimeClockToRobotQuestion()

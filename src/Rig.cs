@@ -205,13 +205,12 @@ namespace ZalleDor
         // 0 while the keyer is idle, not 0 while it is busy.
         public static int WKStatus { get; private set; }
         static SerialPort serial;
-        static Stream output;
+        static Stream input, output;
 
         public static void Open(string portName, int speed)
         {
             if (output != null)
                 return;
-            Stream input;
             try
             {
                 serial = new SerialPort(portName, 1200, Parity.None, 8, StopBits.Two);
@@ -228,7 +227,8 @@ namespace ZalleDor
             }
             Write(0x00, 0x02);
             Write(0x02, (byte)speed);
-            new Thread(() => Read(input)) { IsBackground = true }.Start();
+            Stream reading = input;
+            new Thread(() => Read(reading)) { IsBackground = true }.Start();
         }
 
         static void Write(params byte[] bytes)
@@ -237,12 +237,12 @@ namespace ZalleDor
             output.Flush();
         }
 
-        static void Read(Stream input)
+        static void Read(Stream reading)
         {
             try
             {
                 int b;
-                while ((b = input.ReadByte()) > -1)
+                while ((b = reading.ReadByte()) > -1)
                     if ((b & 0xC0) == 0xC0)
                         WKStatus = b & 0x04;
             }
@@ -268,10 +268,11 @@ namespace ZalleDor
             {
                 Write(0x00, 0x03);
                 output.Close();
+                input.Close();
                 if (serial != null)
                     serial.Close();
             }
-            output = null;
+            input = output = null;
         }
     }
 

@@ -202,16 +202,21 @@ namespace ZalleDor.Tests
                 Form1 form = NewForm();
                 FileStream key = new FileStream(keyer, FileMode.Open, FileAccess.Read, FileShare.ReadWrite), status = new FileStream(keyer, FileMode.Open, FileAccess.Write, FileShare.ReadWrite);
                 string heard = "";
-                new System.Threading.Thread(() =>
+                System.Threading.Thread keying = new System.Threading.Thread(() =>
                 {
-                    int b;
-                    while ((b = key.ReadByte()) > -1)
+                    try
                     {
-                        heard += (char)b;
-                        status.WriteByte(0xC0);
-                        status.Flush();
+                        int b;
+                        while ((b = key.ReadByte()) > -1)
+                        {
+                            heard += (char)b;
+                            status.WriteByte(0xC0);
+                            status.Flush();
+                        }
                     }
-                }) { IsBackground = true }.Start();
+                    catch (IOException) { }
+                }) { IsBackground = true };
+                keying.Start();
                 Call(form, "Form1_KeyDown", null, new KeyEventArgs(Keys.F1));
                 Pump(() => heard.Split(new[] { "CQ TEST" }, StringSplitOptions.None).Length > 2);
                 Key(form, "txtEntryCall", (char)27);
@@ -219,6 +224,9 @@ namespace ZalleDor.Tests
                 CW.RepeatOn = false;
                 CW.ClosePort();
                 socat.Kill();
+                keying.Join(5000);
+                key.Dispose();
+                status.Dispose();
                 Assert.True(heard.Split(new[] { "CQ TEST" }, StringSplitOptions.None).Length > 2, heard + Get<Label>(form, "lblSmallDialogue").Text);
                 Assert.False(Get<Timer>(form, "LooptimerDelay").Enabled);
             }

@@ -231,6 +231,16 @@ namespace ZalleDor.Tests
         }
 
         [Fact]
+        public void TheOperatingTimeLabelWorksTheTimeOutFromTheLogWithLongGapsOff()
+        {
+            Form1 form = NewForm();
+            foreach (string time in new[] { "12:00", "12:10", "13:00", "13:20" })
+                QSOList.QSOlist.Add(new VariablesQSORecord { fldCall = "W1AW", fldDateStr = "2026-06-13", fldTimeOnStr = time });
+            Answering(DialogResult.Yes, () => Call(form, "lblOperatingTime_Click", null, EventArgs.Empty));
+            Assert.StartsWith("Op Time: 0:30", Get<Label>(form, "lblOperatingTime").Text);
+        }
+
+        [Fact]
         public void ThemesRecolourTheWindowAndAreSaved()
         {
             Form1 form = NewForm();

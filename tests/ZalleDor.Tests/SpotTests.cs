@@ -91,7 +91,8 @@ namespace ZalleDor.Tests
             TelnetWorker.Port = ((IPEndPoint)cluster.LocalEndpoint).Port;
             Form1 form = NewForm();
             MainWorker.telnetWorker.OpenTelnet();
-            StreamReader fromApp = new StreamReader(cluster.AcceptTcpClient().GetStream());
+            TcpClient app = cluster.AcceptTcpClient();
+            StreamReader fromApp = new StreamReader(app.GetStream());
             TelnetWorker.Enabled = false;
             Spot("DX de K1ABC: 50200.0 K9ZZZ EN52 1234Z");
             Variables.SpotStationsOnEntry = Variables.JumpToNextDXSpotOnEntry = true;
@@ -104,6 +105,7 @@ namespace ZalleDor.Tests
             Assert.Equal("K9ZZZ", Get<TextBox>(form, "txtEntryCall").Text);
             Call(form, "btnSpotLast_Click", null, EventArgs.Empty);
             Assert.Equal("DX 50125.0 W1AW FN42", fromApp.ReadLine());
+            app.Close();
             cluster.Stop();
         }
 
