@@ -53,7 +53,6 @@ namespace ZalleDor
 
             MainWorker.OpenLogFile(MainWorker.userPathFile);
             UpdateMultiplierListsOnLoad();
-            ColorSectionsWorkedOnLoad();
             ShowBandAndMode();
             UpdateScoreLabels();
             UpdateTimeLabels();
@@ -61,7 +60,6 @@ namespace ZalleDor
             LoadColumnLayout();
             PopulateExchangeLabels();
             AssignColors(true);
-            UpdateCustomizedColorsAndFonts();
             ColorSectionsWorkedOnLoad();
             fileTimer.Enabled = true;
             LoadingForm1 = false;

@@ -484,18 +484,23 @@ namespace ZalleDor
 
         protected override bool Save()
         {
-            string c = call.Text.Trim().ToUpper(), b = band.Text.Trim();
-            // A count of 1 may be this contact itself.
-            int same = record.fldCall == c && record.fldBand == b && DupeCheckVHF.DupeCheckForEdit(record.fldCall, record.fldBand, gridR.Text.Trim(), gridS.Text.Trim()) > 0 ? 1 : 0;
-            if (DupeCheckVHF.DupeCheckForEdit(c, b, gridR.Text.Trim(), gridS.Text.Trim()) > same
-                && MessageBox.Show("The edited contact is a duplicate. Save it anyway?", "Duplicate", MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes)
-                return false;
-            record.fldCall = c;
-            record.fldBand = b;
-            record.fldMode = mode.Text.Trim().ToUpper();
-            record.fldModeContest = RigInterface.PH_CWorDig(record.fldMode);
+            string[] old = { record.fldCall, record.fldBand, record.fldGridR, record.fldGridS };
+            record.fldCall = call.Text.Trim().ToUpper();
+            record.fldBand = band.Text.Trim();
             record.fldGridR = gridR.Text.Trim();
             record.fldGridS = gridS.Text.Trim();
+            // The edited contact is one of the matches, so a duplicate makes more than one.
+            if (DupeCheckVHF.DupeCheckForEdit(record.fldCall, record.fldBand, record.fldGridR, record.fldGridS) > 1
+                && MessageBox.Show("The edited contact is a duplicate. Save it anyway?", "Duplicate", MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes)
+            {
+                record.fldCall = old[0];
+                record.fldBand = old[1];
+                record.fldGridR = old[2];
+                record.fldGridS = old[3];
+                return false;
+            }
+            record.fldMode = mode.Text.Trim().ToUpper();
+            record.fldModeContest = RigInterface.PH_CWorDig(record.fldMode);
             record.fldDateStr = date.Text.Trim();
             record.fldTimeOnStr = time.Text.Trim();
             record.fldComments = comments.Text;
