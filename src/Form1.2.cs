@@ -25,7 +25,7 @@ namespace ZalleDor
                 + "After experimenting, to clear your test data and start a new contest, click File > New.\r\n\r\n"
                 + "If you would like to proceed to the online help page now for lots more details, please click Yes.", "Proceed To Online Help?  Much of what you need to know is right here!", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
             {
-                Process.Start("http://www.fenvidex.example/help");
+                MiscellaneousFunctions.OpenWebPage("http://www.fenvidex.example/help");
             }
         }
 
@@ -194,7 +194,7 @@ namespace ZalleDor
             {
                 // Sending a tab skips the field when RST is not being recorded, or when it already
                 // holds text and leap-over is on.
-                System.Windows.Forms.SendKeys.Send("{tab}");
+                BeginInvoke((MethodInvoker)(() => SelectNextControl(txtEntryRSTR, true, true, true, true)));
             }
 
             // Fill with default
@@ -212,7 +212,7 @@ namespace ZalleDor
                     // If filled with default, also turn to next field
                     if (Variables.LeapOverRSTFields == true)
                     {
-                        System.Windows.Forms.SendKeys.Send("{tab}");
+                        BeginInvoke((MethodInvoker)(() => SelectNextControl(txtEntryRSTR, true, true, true, true)));
                     }
                 }
 
@@ -231,7 +231,7 @@ namespace ZalleDor
             // Move past this if not recording RST
             if (Variables.RecordRST == false || (txtEntryRSTS.Text.Length > 0 && Variables.LeapOverRSTFields == true))
             {
-                System.Windows.Forms.SendKeys.Send("{tab}");
+                BeginInvoke((MethodInvoker)(() => SelectNextControl(txtEntryRSTS, true, true, true, true)));
             }
 
             // Fill with default
@@ -246,7 +246,7 @@ namespace ZalleDor
                     // If filled with default, also turn to next field
                     if (Variables.LeapOverRSTFields == true)
                     {
-                        System.Windows.Forms.SendKeys.Send("{tab}");
+                        BeginInvoke((MethodInvoker)(() => SelectNextControl(txtEntryRSTS, true, true, true, true)));
                     }
                 }
             }
@@ -292,6 +292,7 @@ namespace ZalleDor
                 recordRSTToolStripMenuItem.Checked = true;
                 leapOverRSTFieldToolStripMenuItem.Enabled = true;
             }
+            PopulateExchangeLabels();
         }
 
         private void lstCountryWorked_SelectedIndexChanged(object sender, EventArgs e)

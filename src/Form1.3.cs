@@ -81,7 +81,7 @@ namespace ZalleDor
                 "Please click Yes to easily donate on line, or send cash, a check or money order, payable to Telvalin Inc. to:\r\n\r\nAlex Sample, FENVIDEX\r\n100 Example Rd\r\nSampletown, ST, 00000\r\n\r\n" +
                 "Thanks so much for your continued support!", "Thanks so much for your continued support!", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
             {
-                System.Diagnostics.Process.Start("http://www.fenvidex.example/donations.html");
+                MiscellaneousFunctions.OpenWebPage("http://www.fenvidex.example/donations.html");
             }
         }
 
@@ -289,7 +289,7 @@ namespace ZalleDor
         {
             try
             {
-                System.Diagnostics.Process.Start("http://www.fenvidex.example/help/contestchecklist.html");
+                MiscellaneousFunctions.OpenWebPage("http://www.fenvidex.example/help/contestchecklist.html");
             }
             catch (Exception ex)
             {

@@ -188,6 +188,21 @@ namespace ZalleDor.Tests
         }
 
         [Fact]
+        public void HelpDonateAndTheChecklistOpenTheirAddressesInTheBrowser()
+        {
+            File.WriteAllText(Dir + "/xdg-open", "#!/bin/sh\necho \"$1\" >> " + Dir + "/opened\n");
+            Process.Start("chmod", "+x " + Dir + "/xdg-open").WaitForExit();
+            string path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", Dir + ":" + path);
+            Form1 form = NewForm();
+            foreach (string item in new[] { "veiwOnlineHelpToolStripMenuItem_Click", "donateToolStripMenuItem_Click", "preContestChecklistToolStripMenuItem_Click" })
+                Answering(DialogResult.Yes, () => Call(form, item, null, EventArgs.Empty));
+            Pump(() => File.Exists(Dir + "/opened") && File.ReadAllLines(Dir + "/opened").Length == 3);
+            Environment.SetEnvironmentVariable("PATH", path);
+            Assert.Equal(new[] { "http://www.fenvidex.example/help", "http://www.fenvidex.example/donations.html", "http://www.fenvidex.example/help/contestchecklist.html" }, File.ReadAllLines(Dir + "/opened"));
+        }
+
+        [Fact]
         public void FOneSendsTheCwMessageAndRepeatsItUntilEsc()
         {
             string app = Dir + "/wk-app", keyer = Dir + "/wk-key";

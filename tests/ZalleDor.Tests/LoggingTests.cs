@@ -148,9 +148,21 @@ namespace ZalleDor.Tests
             Call(form, "recordRSTToolStripMenuItem_Click", null, EventArgs.Empty);
             Assert.True(Variables.RecordRST);
             Assert.True(Get<ToolStripMenuItem>(form, "leapOverRSTFieldToolStripMenuItem").Enabled);
+            Assert.True(Get<TextBox>(form, "txtEntryRSTR").Visible && Get<TextBox>(form, "txtEntryRSTS").Visible);
+            Call(form, "leapOverRSTFieldToolStripMenuItem_Click", null, EventArgs.Empty);
             Variables.currentMode = "CW";
-            Call(form, "txtEntryRSTR_Enter", null, EventArgs.Empty);
-            Assert.Equal("579", Get<TextBox>(form, "txtEntryRSTR").Text);
+            Type(form, "txtEntryCall", "W1AW");
+            Key(form, "txtEntryCall", ' ');
+            for (int i = 0; i < 5; i++)
+                Application.DoEvents();
+            Assert.True(Get<TextBox>(form, "txtEntryGrid").Focused);
+            Type(form, "txtEntryGrid", "FN42");
+            Key(form, "txtEntryGrid", (char)13);
+            VariablesQSORecord q = QSOList.QSOlist.Single();
+            Assert.Equal(new[] { "FN42", "579", "579" }, new[] { q.fldGridR, q.fldRstR, q.fldRstS });
+
+            Call(form, "recordRSTToolStripMenuItem_Click", null, EventArgs.Empty);
+            Assert.False(Get<TextBox>(form, "txtEntryRSTR").Visible || Get<TextBox>(form, "txtEntryRSTS").Visible);
         }
 
         [Fact]
