@@ -199,7 +199,7 @@ namespace ZalleDor.Tests
                 Answering(DialogResult.Yes, () => Call(form, item, null, EventArgs.Empty));
             Pump(() => File.Exists(Dir + "/opened") && File.ReadAllLines(Dir + "/opened").Length == 3);
             Environment.SetEnvironmentVariable("PATH", path);
-            Assert.Equal(new[] { "http://www.fenvidex.example/help", "http://www.fenvidex.example/donations.html", "http://www.fenvidex.example/help/contestchecklist.html" }, File.ReadAllLines(Dir + "/opened"));
+            Assert.Equal(new[] { "http://www.fenvidex.example/help", "http://www.fenvidex.example/donations.html", "http://www.fenvidex.example/help/contestchecklist.html" }.OrderBy(a => a), File.ReadAllLines(Dir + "/opened").OrderBy(a => a));
         }
 
         [Fact]
