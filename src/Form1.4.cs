@@ -173,8 +173,6 @@ namespace ZalleDor
                     LooptimerDelay.Interval = 1;
                     LooptimerDelay.Enabled = true;
                 }
-                else if (CW.Message(n).StartsWith("RI:"))
-                    CW.APIProcessCWCommands(CW.Message(n));
                 else
                     CW.SendBuffer(CW.Message(n), lblSmallDialogue);
             }
@@ -283,10 +281,18 @@ namespace ZalleDor
             lblFormBearing.Text = "Bearing:";
             lblFormMiles.Text = "Miles:";
             lblNew.Visible = false;
+            StopCWRepeat();
+            txtEntryCall.Focus();
+        }
+
+        /// <summary>
+        /// Clears the keyer and ends an F1 repeat (Esc, and the small CW window's Stop).
+        /// </summary>
+        internal void StopCWRepeat()
+        {
             CW.StopSendingNow();
             LooptimerDelay.Enabled = false;
             tmrWinkeyStatus.Enabled = false;
-            txtEntryCall.Focus();
         }
 
         private void ClearLocalAllEntryTextBoxes()

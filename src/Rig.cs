@@ -155,8 +155,16 @@ namespace ZalleDor
             return new[] { F1String, F2String, F3String, F4String }[n - 1];
         }
 
+        /// <summary>
+        /// Keys text; a message that starts with "RI:" goes to the rig instead.
+        /// </summary>
         public static void SendBuffer(string text, Label label)
         {
+            if (text.StartsWith("RI:"))
+            {
+                APIProcessCWCommands(text);
+                return;
+            }
             text = text.Replace("{RST}", RSTSentField);
             if (KeyingOption != 3)
             {
@@ -351,7 +359,7 @@ namespace ZalleDor
                     if (n < 5)
                         CW.SendBuffer(CW.Message(n), lblSmallDialogue);
                     else
-                        CW.StopSendingNow();
+                        ((Form1)txtEntryCall.FindForm()).StopCWRepeat();
                     txtEntryCall.Focus();
                 };
                 Controls.Add(b);

@@ -13,9 +13,9 @@ namespace ZalleDor.Tests
 {
     public class LinkTests : TestSupport
     {
-        static void Pump(Func<bool> done)
+        static void Pump(Func<bool> done, int times = 100)
         {
-            for (int i = 0; i < 100 && !done(); i++)
+            for (int i = 0; i < times && !done(); i++)
             {
                 Application.DoEvents();
                 System.Threading.Thread.Sleep(50);
@@ -203,7 +203,7 @@ namespace ZalleDor.Tests
         }
 
         [Fact]
-        public void FOneSendsTheCwMessageAndRepeatsItUntilEsc()
+        public void FOneSendsTheCwMessageAndRepeatsItUntilTheSmallWindowsStop()
         {
             string app = Dir + "/wk-app", keyer = Dir + "/wk-key";
             using (Process socat = Process.Start(new ProcessStartInfo("socat", "pty,raw,echo=0,link=" + app + " pty,raw,echo=0,link=" + keyer) { UseShellExecute = false }))
@@ -234,7 +234,13 @@ namespace ZalleDor.Tests
                 keying.Start();
                 Call(form, "Form1_KeyDown", null, new KeyEventArgs(Keys.F1));
                 Pump(() => heard.Split(new[] { "CQ TEST" }, StringSplitOptions.None).Length > 2);
-                Key(form, "txtEntryCall", (char)27);
+                frmCWMini mini = new frmCWMini(Get<TextBox>(form, "txtEntryCall"), Get<Label>(form, "lblSmallDialogue"));
+                mini.Show(form);
+                mini.Controls.OfType<Button>().Single(b => b.Text == "Stop").PerformClick();
+                Pump(() => heard.EndsWith("\n"));
+                int sent = heard.Length;
+                Pump(() => false, 30);
+                Assert.Equal(sent, heard.Length);
                 CW.KeyingOption = 0;
                 CW.RepeatOn = false;
                 CW.ClosePort();

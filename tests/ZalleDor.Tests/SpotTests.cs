@@ -137,8 +137,14 @@ namespace ZalleDor.Tests
                 Get<ListView>(form, "lvDXSpot").Items[0].Selected = true;
                 Call(form, "lvDXSpot_Click", null, EventArgs.Empty);
                 Assert.Equal("144200000", RigInterface.Command("f"));
-                CW.APIProcessCWCommands("RI:F 50125000;M USB 2400");
+                CW.F4String = "RI:F 50125000;M USB 2400";
+                Variables.currentMode = "CW";
+                frmCWMini mini = new frmCWMini(Get<TextBox>(form, "txtEntryCall"), Get<Label>(form, "lblSmallDialogue"));
+                mini.Show(form);
+                mini.Controls.OfType<Button>().Single(b => b.Text == "F4").PerformClick();
+                CW.F4String = "?";
                 Assert.Equal("50125000", RigInterface.Command("f"));
+                Assert.Equal("", Get<Label>(form, "lblSmallDialogue").Text);
                 RigInterface.Disconnect();
                 rig.Kill();
             }
