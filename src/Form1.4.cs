@@ -441,7 +441,7 @@ namespace ZalleDor
             Action refresh = () =>
             {
                 list.Items.Clear();
-                list.Items.AddRange(lvDXSpot.Items.Cast<ListViewItem>().Select(i => (ListViewItem)i.Clone()).ToArray());
+                list.Items.AddRange(lvDXSpot.Items.Cast<ListViewItem>().Select(i => new ListViewItem(i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(c => c.Text).ToArray())).ToArray());
             };
             MainWorker.telnetWorker.SpotsChanged += refresh;
             f.FormClosed += (s, e) => MainWorker.telnetWorker.SpotsChanged -= refresh;

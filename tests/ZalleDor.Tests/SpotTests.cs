@@ -38,6 +38,21 @@ namespace ZalleDor.Tests
         }
 
         [Fact]
+        public void TheLargeSpotsWindowDrawsEachRowInItsOwnFontAndItsClickFillsTheCall()
+        {
+            Form1 form = NewForm();
+            Spot("DX de K1ABC: 50125.0 W1AW FN42 1234Z");
+            Spot("DX de K1ABC: 50130.0 K2XYZ FN20 1235Z");
+            Spot("DX de K1ABC: 50135.0 N3ABC FM29 1236Z");
+            Call(form, "largeDXSpotsFormToolStripMenuItem_Click", null, EventArgs.Empty);
+            ListView list = Application.OpenForms.Cast<Form>().Single(f => f.Text == "DX Spots").Controls.OfType<ListView>().Single();
+            Assert.All(list.Items.Cast<ListViewItem>().SelectMany(i => i.SubItems.Cast<ListViewItem.ListViewSubItem>()), s => Assert.Equal(list.Font, s.Font));
+            list.Items[2].Selected = true;
+            Call(list, "OnClick", EventArgs.Empty);
+            Assert.Equal("W1AW", Get<TextBox>(form, "txtEntryCall").Text);
+        }
+
+        [Fact]
         public void NeededSpotRules()
         {
             Form1 form = NewForm();
