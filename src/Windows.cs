@@ -176,16 +176,22 @@ namespace ZalleDor
     /// </summary>
     public static class FormResize
     {
+        // The size that each form's controls were last laid out for.
         static readonly Dictionary<Form, Size> sizes = new Dictionary<Form, Size>();
         static readonly Dictionary<Form, FormWindowState> states = new Dictionary<Form, FormWindowState>();
 
+        /// <summary>
+        /// Keeps the size the controls are laid out for until ResizeEnd scales from it: under Mono
+        /// a window manager's maximize raises Resize before ResizeBegin.
+        /// </summary>
         public static void UserManualResizeBegin(Form form)
         {
-            sizes[form] = form.ClientSize;
+            if (!sizes.ContainsKey(form))
+                sizes[form] = form.ClientSize;
         }
 
         /// <summary>
-        /// Scales by the new size over the one kept at ResizeBegin: positions, sizes and, with
+        /// Scales by the new size over the one kept: positions, sizes and, with
         /// fonts (the maximized layout), the fonts; keepNewSize makes the new size the reference.
         /// </summary>
         public static void UserManualResizeEnd(Form form, bool positions, bool controlSizes, bool fonts, bool keepNewSize)
@@ -207,7 +213,7 @@ namespace ZalleDor
             if (states.TryGetValue(form, out state) && state != form.WindowState && buttons == MouseButtons.None && form.WindowState != FormWindowState.Minimized)
                 UserManualResizeEnd(form, positions, controlSizes, fonts, true);
             states[form] = form.WindowState;
-            if (!sizes.ContainsKey(form) || form.WindowState != FormWindowState.Minimized && buttons == MouseButtons.None)
+            if (!sizes.ContainsKey(form))
                 sizes[form] = form.ClientSize;
         }
 

@@ -262,5 +262,25 @@ namespace ZalleDor.Tests
             Answering(DialogResult.Yes, () => Call(form, "resetColorsToLightThemeToolStripMenuItem_Click", null, EventArgs.Empty));
             Assert.True(form.BackColor.GetBrightness() > 0.5);
         }
+
+        [Fact]
+        public void AWindowManagersResizeShrinksTheControlsAndItsMaximizeGrowsThemBackOnce()
+        {
+            Form1 form = NewForm();
+            ListView spots = Get<ListView>(form, "lvDXSpot");
+            System.Drawing.Size full = form.ClientSize;
+            int width = spots.Width;
+            // Under Mono a window manager's resize raises ResizeBegin, Resize, ResizeEnd; its
+            // maximize may raise Resize first.
+            Call(form, "Form1_ResizeBegin", null, EventArgs.Empty);
+            form.ClientSize = new System.Drawing.Size(full.Width * 5 / 8, full.Height * 5 / 8);
+            Call(form, "Form1_ResizeEnd", null, EventArgs.Empty);
+            Assert.True(spots.Right <= form.ClientSize.Width && spots.Width < width * 3 / 4);
+
+            form.ClientSize = full;
+            Call(form, "Form1_ResizeBegin", null, EventArgs.Empty);
+            Call(form, "Form1_ResizeEnd", null, EventArgs.Empty);
+            Assert.InRange(spots.Width, width - 4, width);
+        }
     }
 }
