@@ -99,8 +99,8 @@ namespace ZalleDor
                 for (int j = i + 1; j < QSOList.QSOlist.Count; j++)
                 {
                     string fldGridR = QSOList.QSOlist[j].fldGridR;
-                    // Grids are cut to four characters as in the list checks, which keep full
-                    // locators for ARRL-10 GHz.
+                    // As in the list checks, grids are cut to four characters, except in ARRL-10
+                    // GHz, where full locators are compared.
                     bool cut = Variables.userOther1 != "ARRL-10 GHz";
                     if (cut && fldGridR.Length > 3)
                     {

@@ -206,8 +206,8 @@ namespace ZalleDor
         /// <summary>
         /// Returns "Needed Spot!" when the spot comment names a section (from
         /// MainWorker.lblSecAbbr) that is not yet in the multiplier list for the spot's band, else
-        /// "". Only the first matching section out of 255 is acted on, because the loop returns on
-        /// the first hit.
+        /// "". Only the first needed section out of 255 is acted on, because the loop returns on
+        /// the first one; sections already worked on that band are passed over.
         /// </summary>
         private string NeededSpotCheck(VariablesDXSpotRecord dx)
         {
@@ -293,8 +293,8 @@ namespace ZalleDor
                     return "Needed Spot!";
                 }
             }
-            // Reached only when no section matched, so a needed spot never also plays the general
-            // DX sound.
+            // Reached only when no named section was needed, so a needed spot never also plays the
+            // general DX sound.
             if (MainWorker.telnetWorker.PlayDXAudio())
                 MainWorker.PlayDXSound();
             return "";  //done checking spots, i is at not found on any, and above it rang a needed spot if it found one, this function doesn't do any automation other than playing a sound at the end
