@@ -89,6 +89,9 @@ namespace ZalleDor
             p.Value = 0;
             p.Maximum = QSOList.QSOlist.Count;
             p.Visible = true;
+            // As in the list checks, grids are cut to four characters, except in ARRL-10 GHz,
+            // where full locators are compared.
+            bool cut = Variables.userOther1 != "ARRL-10 GHz";
 
             for (int i = 0; i < QSOList.QSOlist.Count; i++)
             {
@@ -99,9 +102,6 @@ namespace ZalleDor
                 for (int j = i + 1; j < QSOList.QSOlist.Count; j++)
                 {
                     string fldGridR = QSOList.QSOlist[j].fldGridR;
-                    // As in the list checks, grids are cut to four characters, except in ARRL-10
-                    // GHz, where full locators are compared.
-                    bool cut = Variables.userOther1 != "ARRL-10 GHz";
                     if (cut && fldGridR.Length > 3)
                     {
                         fldGridR = fldGridR.Substring(0, 4);

@@ -213,8 +213,7 @@ namespace ZalleDor
             if (states.TryGetValue(form, out state) && state != form.WindowState && buttons == MouseButtons.None && form.WindowState != FormWindowState.Minimized)
                 UserManualResizeEnd(form, positions, controlSizes, fonts, true);
             states[form] = form.WindowState;
-            if (!sizes.ContainsKey(form))
-                sizes[form] = form.ClientSize;
+            UserManualResizeBegin(form);
         }
 
         /// <summary>
