@@ -148,10 +148,10 @@ namespace ZalleDor
             p.Value = 0;
             p.Maximum = QSOList.QSOlist.Count;
 
-            foreach (VariablesQSORecord Variables in QSOList.QSOlist)
+            foreach (VariablesQSORecord qso in QSOList.QSOlist)
             {
                 p.Value = a;
-                MainWorker.AddRecord(Variables, 1);
+                MainWorker.AddRecord(qso, 1);
                 a++;
             }
 
