@@ -15,9 +15,8 @@ namespace ZalleDor
             // timer tick cannot read or reload the log partway through. Both branches fall through
             // to the last line, which turns it back on.
             fileTimer.Enabled = false;
-            DialogResult = MessageBox.Show("Proceeding will recalculate your QSO points for your currently selected contest.\r\n\r\n" +
-                "Are you sure you would like to proceed?", "Are You Sure?", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
-            if (DialogResult == DialogResult.Yes)
+            if (MessageBox.Show("Proceeding will recalculate your QSO points for your currently selected contest.\r\n\r\n" +
+                "Are you sure you would like to proceed?", "Are You Sure?", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
             {
                 for (int i = 0; i < QSOList.QSOlist.Count; i++)
                 {
