@@ -378,7 +378,7 @@ namespace ZalleDor
             catch { }
         }
 
-        private void lstCountryWorked160_SelectedIndexChanged(object sender, EventArgs e)
+        private void lstGridW6_SelectedIndexChanged(object sender, EventArgs e)
         {
         }
 
@@ -415,11 +415,7 @@ namespace ZalleDor
             if (Variables.currentBand == "3") { lbl3.BackColor = System.Drawing.Color.Crimson; }
         }
 
-        /// <summary>
-        /// The label names come from HF bands, but each click handler selects a VHF band: lbl160
-        /// selects 6, lbl80 selects 2, and so on.
-        /// </summary>
-        private void lbl160_Click(object sender, EventArgs e)
+        private void lbl6_Click(object sender, EventArgs e)
         {
             Variables.currentBand = "6";
             mnuBandChangeActions();
@@ -427,7 +423,7 @@ namespace ZalleDor
             txtEntryCall.Focus();
         }
 
-        private void lbl80_Click(object sender, EventArgs e)
+        private void lbl2_Click(object sender, EventArgs e)
         {
             Variables.currentBand = "2";
             mnuBandChangeActions();
@@ -435,7 +431,7 @@ namespace ZalleDor
             txtEntryCall.Focus();
         }
 
-        private void lbl40_Click(object sender, EventArgs e)
+        private void lbl125_Click(object sender, EventArgs e)
         {
             Variables.currentBand = "1.25";
             mnuBandChangeActions();
@@ -443,7 +439,7 @@ namespace ZalleDor
             txtEntryCall.Focus();
         }
 
-        private void lbl20_Click(object sender, EventArgs e)
+        private void lbl70_Click(object sender, EventArgs e)
         {
             Variables.currentBand = "70";
             mnuBandChangeActions();
@@ -451,7 +447,7 @@ namespace ZalleDor
             txtEntryCall.Focus();
         }
 
-        private void lbl15_Click(object sender, EventArgs e)
+        private void lbl33_Click(object sender, EventArgs e)
         {
             Variables.currentBand = "33";
             mnuBandChangeActions();
@@ -459,7 +455,7 @@ namespace ZalleDor
             txtEntryCall.Focus();
         }
 
-        private void lbl10_Click(object sender, EventArgs e)
+        private void lbl23_Click(object sender, EventArgs e)
         {
             Variables.currentBand = "23";
             mnuBandChangeActions();
@@ -499,7 +495,7 @@ namespace ZalleDor
             txtEntryCall.Focus();
         }
 
-        private void ProcessLstCountryClick(object sender)
+        private void ProcessLstGridClick(object sender)
         {
             ListBox clickedListbox = (ListBox)sender;
             // An empty list has no text to copy, so only focus moves.
@@ -511,54 +507,54 @@ namespace ZalleDor
             txtEntryCall.Focus();
         }
 
-        private void lstCountryWorked160_Click(object sender, EventArgs e)
+        private void lstGridW6_Click(object sender, EventArgs e)
         {
-            ProcessLstCountryClick(sender);
+            ProcessLstGridClick(sender);
         }
 
-        private void lstCountryWorked80_Click(object sender, EventArgs e)
+        private void lstGridW2_Click(object sender, EventArgs e)
         {
-            ProcessLstCountryClick(sender);
+            ProcessLstGridClick(sender);
         }
 
-        private void lstCountryWorked40_Click(object sender, EventArgs e)
+        private void lstGridW125_Click(object sender, EventArgs e)
         {
-            ProcessLstCountryClick(sender);
+            ProcessLstGridClick(sender);
         }
 
-        private void lstCountryWorked20_Click(object sender, EventArgs e)
+        private void lstGridW70_Click(object sender, EventArgs e)
         {
-            ProcessLstCountryClick(sender);
+            ProcessLstGridClick(sender);
         }
 
-        private void lstCountryWorked15_Click(object sender, EventArgs e)
+        private void lstGridW33_Click(object sender, EventArgs e)
         {
-            ProcessLstCountryClick(sender);
+            ProcessLstGridClick(sender);
         }
 
-        private void lstCountryWorked10_Click(object sender, EventArgs e)
+        private void lstGridW23_Click(object sender, EventArgs e)
         {
-            ProcessLstCountryClick(sender);
+            ProcessLstGridClick(sender);
         }
 
         private void lstGridW13_Click(object sender, EventArgs e)
         {
-            ProcessLstCountryClick(sender);
+            ProcessLstGridClick(sender);
         }
 
         private void lstGridW9_Click(object sender, EventArgs e)
         {
-            ProcessLstCountryClick(sender);
+            ProcessLstGridClick(sender);
         }
 
         private void lstGridW6cm_Click(object sender, EventArgs e)
         {
-            ProcessLstCountryClick(sender);
+            ProcessLstGridClick(sender);
         }
 
         private void lstGridW3_Click(object sender, EventArgs e)
         {
-            ProcessLstCountryClick(sender);
+            ProcessLstGridClick(sender);
         }
 
         private void CreateGridLabelControls()
@@ -573,7 +569,7 @@ namespace ZalleDor
             // Label for each grid
             for (int c = 0; c < 15; c++)
             {
-                // The 15 x 17 map makes 255 labels. The loop in checkBox2_CheckedChanged indexes
+                // The 15 x 17 map makes 255 labels. The loop in chkViewBandsModes_CheckedChanged indexes
                 // exactly 255 entries of MainWorker.lblSecCtl, so changing either bound here must
                 // change that count too.
                 for (int r = 0; r < 17; r++)
@@ -673,7 +669,7 @@ namespace ZalleDor
             txtEntryCall.Focus();
         }
 
-        private void checkBox2_CheckedChanged(object sender, EventArgs e)
+        private void chkViewBandsModes_CheckedChanged(object sender, EventArgs e)
         {
             txtEntryCall.Focus();
 

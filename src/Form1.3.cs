@@ -364,18 +364,18 @@ namespace ZalleDor
             FormFunctions.SetMenuItemSafe(this, cm24GHzToolStripMenuItem, true);
         }
 
-        private void mm24GHzToolStripMenuItem_Click(object sender, EventArgs e)
+        private void mm47GHzToolStripMenuItem_Click(object sender, EventArgs e)
         {
             Variables.currentBand = "6mm";
             mnuBandChangeActions();
-            FormFunctions.SetMenuItemSafe(this, mm24GHzToolStripMenuItem, true);
+            FormFunctions.SetMenuItemSafe(this, mm47GHzToolStripMenuItem, true);
         }
 
-        private void mm47GHzToolStripMenuItem_Click(object sender, EventArgs e)
+        private void mm75GHzToolStripMenuItem_Click(object sender, EventArgs e)
         {
             Variables.currentBand = "4mm";
             mnuBandChangeActions();
-            FormFunctions.SetMenuItemSafe(this, mm47GHzToolStripMenuItem, true);
+            FormFunctions.SetMenuItemSafe(this, mm75GHzToolStripMenuItem, true);
         }
 
         private void mm12225GHzToolStripMenuItem_Click(object sender, EventArgs e)
@@ -589,7 +589,7 @@ namespace ZalleDor
             // resize can move them.
             FormResize.PositionControlOnControlVerticalOffset(radioButtonLast20, lblRecentContacts, 0, true);
             FormResize.PositionControlOnControlVerticalOffset(radioButtonAl, lblRecentContacts, 0, true);
-            FormResize.PositionControlOnControlVerticalOffset(checkBox1, lblRecentContacts, 0, true);
+            FormResize.PositionControlOnControlVerticalOffset(chkListCurrentBandOnly, lblRecentContacts, 0, true);
             FormResize.PositionControlOnControlVerticalOffset(btnFind, lblRecentContacts, 2, false);
             FormResize.PositionControlOnControlVerticalOffset(chkAnyPortionOfCall, label4, 0, true);
 

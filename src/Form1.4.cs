@@ -30,7 +30,7 @@ namespace ZalleDor
                 { "160", mnuBand160 }, { "80", mnuBand80 }, { "40", mnuBand40 }, { "20", mnuBand20 }, { "15", mnuBand15 }, { "10", mnuBand10 },
                 { "6", mnuBand6 }, { "2", mnuBand2 }, { "1.25", mnuBand125 }, { "70", mnuBand70 }, { "33", mnuBand33 }, { "23", mnuBand23 },
                 { "13", mnuBand13 }, { "9", mnuBand9 }, { "6cm", mnuBand6cm }, { "3", mnuBand3 }, { "1.25cm", cm24GHzToolStripMenuItem },
-                { "6mm", mm24GHzToolStripMenuItem }, { "4mm", mm47GHzToolStripMenuItem }, { "2.5mm", mm12225GHzToolStripMenuItem },
+                { "6mm", mm47GHzToolStripMenuItem }, { "4mm", mm75GHzToolStripMenuItem }, { "2.5mm", mm12225GHzToolStripMenuItem },
                 { "2mm", mm134GHzToolStripMenuItem }, { "1mm", mm241GHzToolStripMenuItem }, { ".5mm", mmLightToolStripMenuItem } };
             foreach (string c in new[] { "Time", "Call", "Frequency", "Comments", "Status" })
                 lvDXSpot.Columns.Add(c, c == "Comments" ? 300 : 80);
@@ -49,7 +49,7 @@ namespace ZalleDor
             spotOnEntryDisableWhenRunningAFrequencyToolStripMenuItem.Checked = Variables.SpotStationsOnEntry;
             jumpToNextSpotOnEntryDisableWhenRunningAFrequencyToolStripMenuItem.Checked = Variables.JumpToNextDXSpotOnEntry;
             radioButtonAl.Checked = MainWorker.ListAllContacts;
-            checkBox1.Checked = MainWorker.ListCurrentBandOnly;
+            chkListCurrentBandOnly.Checked = MainWorker.ListCurrentBandOnly;
 
             MainWorker.OpenLogFile(MainWorker.userPathFile);
             UpdateMultiplierListsOnLoad();

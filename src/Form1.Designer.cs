@@ -128,7 +128,7 @@ namespace ZalleDor
             this.lblRecentContacts = new Label();
             this.radioButtonLast20 = new RadioButton();
             this.radioButtonAl = new RadioButton();
-            this.checkBox1 = new CheckBox();
+            this.chkListCurrentBandOnly = new CheckBox();
             this.btnFind = new Button();
             this.listView1 = new ListView();
             this.btnSpotLast = new Button();
@@ -163,8 +163,8 @@ namespace ZalleDor
             this.mnuBand6cm = new ToolStripMenuItem();
             this.mnuBand3 = new ToolStripMenuItem();
             this.cm24GHzToolStripMenuItem = new ToolStripMenuItem();
-            this.mm24GHzToolStripMenuItem = new ToolStripMenuItem();
             this.mm47GHzToolStripMenuItem = new ToolStripMenuItem();
+            this.mm75GHzToolStripMenuItem = new ToolStripMenuItem();
             this.mm12225GHzToolStripMenuItem = new ToolStripMenuItem();
             this.mm134GHzToolStripMenuItem = new ToolStripMenuItem();
             this.mm241GHzToolStripMenuItem = new ToolStripMenuItem();
@@ -289,8 +289,8 @@ namespace ZalleDor
             this.mnuBand6cm,
             this.mnuBand3,
             this.cm24GHzToolStripMenuItem,
-            this.mm24GHzToolStripMenuItem,
             this.mm47GHzToolStripMenuItem,
+            this.mm75GHzToolStripMenuItem,
             this.mm12225GHzToolStripMenuItem,
             this.mm134GHzToolStripMenuItem,
             this.mm241GHzToolStripMenuItem,
@@ -354,12 +354,12 @@ namespace ZalleDor
             this.cm24GHzToolStripMenuItem.Name = "cm24GHzToolStripMenuItem";
             this.cm24GHzToolStripMenuItem.Text = "1.25cm";
             this.cm24GHzToolStripMenuItem.Click += this.cm24GHzToolStripMenuItem_Click;
-            this.mm24GHzToolStripMenuItem.Name = "mm24GHzToolStripMenuItem";
-            this.mm24GHzToolStripMenuItem.Text = "6mm";
-            this.mm24GHzToolStripMenuItem.Click += this.mm24GHzToolStripMenuItem_Click;
             this.mm47GHzToolStripMenuItem.Name = "mm47GHzToolStripMenuItem";
-            this.mm47GHzToolStripMenuItem.Text = "4mm";
+            this.mm47GHzToolStripMenuItem.Text = "6mm";
             this.mm47GHzToolStripMenuItem.Click += this.mm47GHzToolStripMenuItem_Click;
+            this.mm75GHzToolStripMenuItem.Name = "mm75GHzToolStripMenuItem";
+            this.mm75GHzToolStripMenuItem.Text = "4mm";
+            this.mm75GHzToolStripMenuItem.Click += this.mm75GHzToolStripMenuItem_Click;
             this.mm12225GHzToolStripMenuItem.Name = "mm12225GHzToolStripMenuItem";
             this.mm12225GHzToolStripMenuItem.Text = "2.5mm";
             this.mm12225GHzToolStripMenuItem.Click += this.mm12225GHzToolStripMenuItem_Click;
@@ -847,7 +847,7 @@ namespace ZalleDor
             this.chkViewBandsModes.Size = new Size(110, 22);
             this.chkViewBandsModes.TabIndex = 95;
             this.chkViewBandsModes.Text = "View bands";
-            this.chkViewBandsModes.CheckedChanged += this.checkBox2_CheckedChanged;
+            this.chkViewBandsModes.CheckedChanged += this.chkViewBandsModes_CheckedChanged;
             this.labelSectionTop.Location = new Point(10, 225);
             this.labelSectionTop.Name = "labelSectionTop";
             this.labelSectionTop.Size = new Size(100, 16);
@@ -858,7 +858,7 @@ namespace ZalleDor
             this.lbl6.Text = "6m";
             this.lbl6.Visible = false;
             this.lbl6.Font = new Font("Arial", 9.75F, FontStyle.Bold);
-            this.lbl6.Click += this.lbl160_Click;
+            this.lbl6.Click += this.lbl6_Click;
             this.lbl6.MouseHover += this.lbl6_MouseHover;
             this.lblStatus6.Location = new Point(20, 257);
             this.lblStatus6.Name = "lblStatus6";
@@ -870,14 +870,14 @@ namespace ZalleDor
             this.lstGridW6.Size = new Size(110, 460);
             this.lstGridW6.TabIndex = 99;
             this.lstGridW6.Visible = false;
-            this.lstGridW6.Click += this.lstCountryWorked160_Click;
+            this.lstGridW6.Click += this.lstGridW6_Click;
             this.lbl2.Location = new Point(138, 235);
             this.lbl2.Name = "lbl2";
             this.lbl2.Size = new Size(110, 20);
             this.lbl2.Text = "2m";
             this.lbl2.Visible = false;
             this.lbl2.Font = new Font("Arial", 9.75F, FontStyle.Bold);
-            this.lbl2.Click += this.lbl80_Click;
+            this.lbl2.Click += this.lbl2_Click;
             this.lbl2.MouseHover += this.lbl2_MouseHover;
             this.lblStatus2.Location = new Point(138, 257);
             this.lblStatus2.Name = "lblStatus2";
@@ -889,14 +889,14 @@ namespace ZalleDor
             this.lstGridW2.Size = new Size(110, 460);
             this.lstGridW2.TabIndex = 102;
             this.lstGridW2.Visible = false;
-            this.lstGridW2.Click += this.lstCountryWorked80_Click;
+            this.lstGridW2.Click += this.lstGridW2_Click;
             this.lbl125.Location = new Point(256, 235);
             this.lbl125.Name = "lbl125";
             this.lbl125.Size = new Size(110, 20);
             this.lbl125.Text = "1.25m";
             this.lbl125.Visible = false;
             this.lbl125.Font = new Font("Arial", 9.75F, FontStyle.Bold);
-            this.lbl125.Click += this.lbl40_Click;
+            this.lbl125.Click += this.lbl125_Click;
             this.lbl125.MouseHover += this.lbl125_MouseHover;
             this.lblStatus125.Location = new Point(256, 257);
             this.lblStatus125.Name = "lblStatus125";
@@ -908,14 +908,14 @@ namespace ZalleDor
             this.lstGridW125.Size = new Size(110, 460);
             this.lstGridW125.TabIndex = 105;
             this.lstGridW125.Visible = false;
-            this.lstGridW125.Click += this.lstCountryWorked40_Click;
+            this.lstGridW125.Click += this.lstGridW125_Click;
             this.lbl70.Location = new Point(374, 235);
             this.lbl70.Name = "lbl70";
             this.lbl70.Size = new Size(110, 20);
             this.lbl70.Text = "70cm";
             this.lbl70.Visible = false;
             this.lbl70.Font = new Font("Arial", 9.75F, FontStyle.Bold);
-            this.lbl70.Click += this.lbl20_Click;
+            this.lbl70.Click += this.lbl70_Click;
             this.lbl70.MouseHover += this.lbl70_MouseHover;
             this.lblStatus70.Location = new Point(374, 257);
             this.lblStatus70.Name = "lblStatus70";
@@ -927,14 +927,14 @@ namespace ZalleDor
             this.lstGridW70.Size = new Size(110, 460);
             this.lstGridW70.TabIndex = 108;
             this.lstGridW70.Visible = false;
-            this.lstGridW70.Click += this.lstCountryWorked20_Click;
+            this.lstGridW70.Click += this.lstGridW70_Click;
             this.lbl33.Location = new Point(492, 235);
             this.lbl33.Name = "lbl33";
             this.lbl33.Size = new Size(110, 20);
             this.lbl33.Text = "33cm";
             this.lbl33.Visible = false;
             this.lbl33.Font = new Font("Arial", 9.75F, FontStyle.Bold);
-            this.lbl33.Click += this.lbl15_Click;
+            this.lbl33.Click += this.lbl33_Click;
             this.lbl33.MouseHover += this.lbl33_MouseHover;
             this.lblStatus33.Location = new Point(492, 257);
             this.lblStatus33.Name = "lblStatus33";
@@ -946,14 +946,14 @@ namespace ZalleDor
             this.lstGridW33.Size = new Size(110, 460);
             this.lstGridW33.TabIndex = 111;
             this.lstGridW33.Visible = false;
-            this.lstGridW33.Click += this.lstCountryWorked15_Click;
+            this.lstGridW33.Click += this.lstGridW33_Click;
             this.lbl23.Location = new Point(610, 235);
             this.lbl23.Name = "lbl23";
             this.lbl23.Size = new Size(110, 20);
             this.lbl23.Text = "23cm";
             this.lbl23.Visible = false;
             this.lbl23.Font = new Font("Arial", 9.75F, FontStyle.Bold);
-            this.lbl23.Click += this.lbl10_Click;
+            this.lbl23.Click += this.lbl23_Click;
             this.lbl23.MouseHover += this.lbl23_MouseHover;
             this.lblStatus23.Location = new Point(610, 257);
             this.lblStatus23.Name = "lblStatus23";
@@ -965,7 +965,7 @@ namespace ZalleDor
             this.lstGridW23.Size = new Size(110, 460);
             this.lstGridW23.TabIndex = 114;
             this.lstGridW23.Visible = false;
-            this.lstGridW23.Click += this.lstCountryWorked10_Click;
+            this.lstGridW23.Click += this.lstGridW23_Click;
             this.lbl13.Location = new Point(728, 235);
             this.lbl13.Name = "lbl13";
             this.lbl13.Size = new Size(110, 20);
@@ -1058,12 +1058,12 @@ namespace ZalleDor
             this.radioButtonAl.Size = new Size(50, 22);
             this.radioButtonAl.TabIndex = 129;
             this.radioButtonAl.Text = "All";
-            this.checkBox1.Location = new Point(1605, 198);
-            this.checkBox1.Name = "checkBox1";
-            this.checkBox1.Size = new Size(130, 22);
-            this.checkBox1.TabIndex = 130;
-            this.checkBox1.Text = "This band only";
-            this.checkBox1.CheckedChanged += this.checkBox1_CheckedChanged;
+            this.chkListCurrentBandOnly.Location = new Point(1605, 198);
+            this.chkListCurrentBandOnly.Name = "chkListCurrentBandOnly";
+            this.chkListCurrentBandOnly.Size = new Size(130, 22);
+            this.chkListCurrentBandOnly.TabIndex = 130;
+            this.chkListCurrentBandOnly.Text = "This band only";
+            this.chkListCurrentBandOnly.CheckedChanged += this.chkListCurrentBandOnly_CheckedChanged;
             this.btnFind.Location = new Point(1740, 196);
             this.btnFind.Name = "btnFind";
             this.btnFind.Size = new Size(70, 25);
@@ -1113,7 +1113,7 @@ namespace ZalleDor
             this.Controls.Add(this.btnSpotLast);
             this.Controls.Add(this.listView1);
             this.Controls.Add(this.btnFind);
-            this.Controls.Add(this.checkBox1);
+            this.Controls.Add(this.chkListCurrentBandOnly);
             this.Controls.Add(this.radioButtonAl);
             this.Controls.Add(this.radioButtonLast20);
             this.Controls.Add(this.lblRecentContacts);
@@ -1353,7 +1353,7 @@ namespace ZalleDor
         private Label lblRecentContacts;
         private RadioButton radioButtonLast20;
         private RadioButton radioButtonAl;
-        private CheckBox checkBox1;
+        private CheckBox chkListCurrentBandOnly;
         private Button btnFind;
         private ListView listView1;
         private Button btnSpotLast;
@@ -1388,8 +1388,8 @@ namespace ZalleDor
         private ToolStripMenuItem mnuBand6cm;
         private ToolStripMenuItem mnuBand3;
         private ToolStripMenuItem cm24GHzToolStripMenuItem;
-        private ToolStripMenuItem mm24GHzToolStripMenuItem;
         private ToolStripMenuItem mm47GHzToolStripMenuItem;
+        private ToolStripMenuItem mm75GHzToolStripMenuItem;
         private ToolStripMenuItem mm12225GHzToolStripMenuItem;
         private ToolStripMenuItem mm134GHzToolStripMenuItem;
         private ToolStripMenuItem mm241GHzToolStripMenuItem;

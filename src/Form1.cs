@@ -70,9 +70,9 @@ namespace ZalleDor
             }
         }
 
-        private void checkBox1_CheckedChanged(object sender, EventArgs e)
+        private void chkListCurrentBandOnly_CheckedChanged(object sender, EventArgs e)
         {
-            MainWorker.ListCurrentBandOnly = checkBox1.Checked;
+            MainWorker.ListCurrentBandOnly = chkListCurrentBandOnly.Checked;
             // Passing -1 redraws the main list using the new current-band filter.
             MainWorker.ListCallsInMainList(this, listView1, -1);
             txtEntryCall.Focus();
@@ -625,10 +625,10 @@ namespace ZalleDor
                     cm24GHzToolStripMenuItem_Click(lblBand, null);
                     break;
                 case "1.25cm":
-                    mm24GHzToolStripMenuItem_Click(lblBand, null);
+                    mm47GHzToolStripMenuItem_Click(lblBand, null);
                     break;
                 case "6mm":
-                    mm47GHzToolStripMenuItem_Click(lblBand, null);
+                    mm75GHzToolStripMenuItem_Click(lblBand, null);
                     break;
                 case "4mm":
                     mm12225GHzToolStripMenuItem_Click(lblBand, null);
@@ -726,10 +726,10 @@ namespace ZalleDor
                     cm24GHzToolStripMenuItem_Click(lblBand, null);
                     break;
                 case "4mm":
-                    mm24GHzToolStripMenuItem_Click(lblBand, null);
+                    mm47GHzToolStripMenuItem_Click(lblBand, null);
                     break;
                 case "2.5mm":
-                    mm47GHzToolStripMenuItem_Click(lblBand, null);
+                    mm75GHzToolStripMenuItem_Click(lblBand, null);
                     break;
                 case "2mm":
                     mm12225GHzToolStripMenuItem_Click(lblBand, null);

@@ -131,7 +131,7 @@ namespace ZalleDor.Tests
             Assert.True(six.Visible);
             Assert.False(MainWorker.lblSecCtl[0].Visible);
             six.SelectedIndex = 0;
-            Call(form, "lstCountryWorked160_Click", six, EventArgs.Empty);
+            Call(form, "lstGridW6_Click", six, EventArgs.Empty);
             Assert.Equal("FN42", Get<TextBox>(form, "txtEntryGrid").Text);
         }
 
