@@ -1,11 +1,6 @@
 using System;
-using System.Diagnostics.Eventing.Reader;
 using System.Drawing;
-using System.Net.Http;
 using System.Windows.Forms;
-using System.Speech.Synthesis;
-using System.Security.Cryptography;
-using Newtonsoft.Json;
 using System.Media;
 
 namespace ZalleDor

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data.OleDb;
-using System.Runtime.ConstrainedExecution;
 using System.Windows.Forms;
 
 namespace ZalleDor
