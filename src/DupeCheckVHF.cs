@@ -7,7 +7,7 @@ namespace ZalleDor
 
     internal class DupeCheckVHF
     {
-        private static object SpinLock = new object();
+        private static object DupeCheckLock = new object();
 
         public static int DupeCheckFromFile(string CallToCheck, string GridR, string GridS)
         {
@@ -49,7 +49,7 @@ namespace ZalleDor
         private static int CheckifDupe(string SQLCommand)
         {
             // Callers are serialized so that only one query at a time runs against the Jet file.
-            lock (SpinLock)
+            lock (DupeCheckLock)
             {
                 if (ApplicationPath.FileExists(MainWorker.userPathFile))
                 {
