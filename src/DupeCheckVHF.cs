@@ -84,7 +84,7 @@ namespace ZalleDor
             return -1;
         }
 
-        public static void RemoveAllDuplicatesFromFile(System.Windows.Forms.ProgressBar p)
+        public static void RemoveAllDuplicatesFromFile(ProgressBar p)
         {
             p.Value = 0;
             p.Maximum = QSOList.QSOlist.Count;
