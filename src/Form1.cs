@@ -538,7 +538,7 @@ namespace ZalleDor
         /// </summary>
         private void lblBand_MouseClick(object sender, MouseEventArgs e)  //increment band up or down when labels are clicked
         {
-            if (e.Button.ToString() == MouseButtons.Left.ToString())
+            if (e.Button == MouseButtons.Left)
                 IncrementBandUp();
             else
                 IncrementBandDown();
@@ -740,7 +740,7 @@ namespace ZalleDor
 
         private void lblMode_MouseDown(object sender, MouseEventArgs e)
         {
-            if (e.Button.ToString() == MouseButtons.Left.ToString())
+            if (e.Button == MouseButtons.Left)
                 IncrementModeUp();
             else
                 IncrementModeDown();

@@ -297,8 +297,7 @@ namespace ZalleDor
             // remaining colour.
             ResetSectionColors(f);
             //color any sections already worked in the log
-            string tempBand = Variables.currentBand;
-            switch (tempBand)
+            switch (Variables.currentBand)
             {
                 case "160":
                     foreach (string a in OtherMultipliers160) { ColorSectionsSingle(f, a); }
@@ -743,7 +742,7 @@ namespace ZalleDor
                     double RLon = GridFunctions.ConvertSixDigitGridToLongCenter(GridR);
                     double SLat= GridFunctions.ConvertSixDigitGridToLatCenter(GridS);
                     double SLon = GridFunctions.ConvertSixDigitGridToLongCenter(GridS);
-                    double distkm = ZalleDor.MainWorker.CalculateDistance(RLat,RLon,SLat,SLon);
+                    double distkm = MainWorker.CalculateDistance(RLat,RLon,SLat,SLon);
                     // For example, 50 miles times 1.609344 is 80.4672, which rounds to 80 km. On
                     // band 33 (factor 4) that scores 320 points.
                     distkm *= 1.609344; //distance is in miles. Need Km
@@ -813,7 +812,7 @@ namespace ZalleDor
                     double RLon = GridFunctions.ConvertSixDigitGridToLongCenter(GridR);
                     double SLat= GridFunctions.ConvertSixDigitGridToLatCenter(GridS);
                     double SLon = GridFunctions.ConvertSixDigitGridToLongCenter(GridS);
-                    double distkm = ZalleDor.MainWorker.CalculateDistance(RLat,RLon,SLat,SLon);
+                    double distkm = MainWorker.CalculateDistance(RLat,RLon,SLat,SLon);
                     distkm *= 1.609344; //distance is in miles. Need Km
                     // Unlike the 222 scoring, there is no 1 km floor here, so two stations in the
                     // same subsquare score 0.
@@ -866,7 +865,7 @@ namespace ZalleDor
                     if (!UniqueQSO.Contains(tempQSO)) { UniqueQSO.Add(tempQSO); }
                 }
 
-                return (int)(double)(UniqueQSO.Count() * 100);
+                return UniqueQSO.Count() * 100;
             }
             catch { return 0; }
         }
