@@ -9,6 +9,7 @@ using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
+using System.Xml.Linq;
 using ZalleDor;
 
 namespace Telvalin
@@ -254,13 +255,13 @@ namespace Telvalin
 
         public static string ScoreXml()
         {
-            return new System.Xml.Linq.XElement("Score",
-                new System.Xml.Linq.XElement("Contest", DupeCheckVHF.ContestCabrilloLookup(Variables.userOther1)),
-                new System.Xml.Linq.XElement("Call", UserCall),
-                new System.Xml.Linq.XElement("QSOs", QSOList.QSOlist.Count),
-                new System.Xml.Linq.XElement("Points", QSOList.QSOlist.Sum(q => q.fldPoints)),
-                new System.Xml.Linq.XElement("Multipliers", OtherMultiplierLists.TotalMultipliers()),
-                new System.Xml.Linq.XElement("ClaimedScore", MainWorker.ClaimedScore())).ToString();
+            return new XElement("Score",
+                new XElement("Contest", DupeCheckVHF.ContestCabrilloLookup(Variables.userOther1)),
+                new XElement("Call", UserCall),
+                new XElement("QSOs", QSOList.QSOlist.Count),
+                new XElement("Points", QSOList.QSOlist.Sum(q => q.fldPoints)),
+                new XElement("Multipliers", OtherMultiplierLists.TotalMultipliers()),
+                new XElement("ClaimedScore", MainWorker.ClaimedScore())).ToString();
         }
 
         /// <summary>
